@@ -1,0 +1,119 @@
+using Xamarin.Forms;
+
+namespace VelriTor
+{
+    public class FiltroPage : ContentPage
+    {
+        StackLayout stackPrincipal;
+
+        protected override bool OnBackButtonPressed ()
+        {
+            Navigation.PushAsync (new MainPage ());
+            return true;
+        }
+
+        public FiltroPage()
+        {
+            Title = "Leilões";
+
+            stackPrincipal = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical
+            };
+
+            Image imgBg = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Source = "bgAppLeiloes.jpg",
+                Margin = new Thickness(0, 0, 0, -5)
+            };
+
+            Image imgBotaoLeilaoVeiculos = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Source = "botaoVeiculos.jpg",
+                Margin = new Thickness(0, 0, 0, -5)
+            };
+            imgBotaoLeilaoVeiculos.GestureRecognizers.Add(new TapGestureRecognizer() {
+                Command = new Command(() =>
+                {
+                    Navigation.PushAsync(new LeiloesPage(0), true);
+                })
+            });
+
+            Image imgBotaoLeilaoImoveis = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Source = "botaoImoveis.jpg",
+                Margin = new Thickness(0, 0, 0, -5)
+            };
+            imgBotaoLeilaoImoveis.GestureRecognizers.Add(new TapGestureRecognizer() {
+                Command = new Command(() =>
+                {
+                    Navigation.PushAsync(new LeiloesPage(1), true);
+                })
+            });
+
+            Image imgBotaoLeilaoMateriais = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Source = "botaoMateriais.jpg",
+                Margin = new Thickness(0, 0, 0, -5)
+            };
+            imgBotaoLeilaoMateriais.GestureRecognizers.Add(new TapGestureRecognizer() {
+                Command = new Command(() =>
+                {
+                    Navigation.PushAsync(new LeiloesPage(2), true);
+                })
+            });
+
+            Image imgBotaoLeilaoEncerrados = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Source = "botaoEncerrados.jpg",
+                Margin = new Thickness(0, 0, 0, -5)
+            };
+            imgBotaoLeilaoEncerrados.GestureRecognizers.Add(new TapGestureRecognizer() {
+                Command = new Command(() =>
+                {
+                    Navigation.PushAsync(new LeiloesPage(3), true);
+                })
+            });
+
+            Image imgBotaoVoltar = new Image
+            {
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Source = "botaoVoltar.jpg",
+                Margin = new Thickness(0, 0, 0, -5)
+            };
+            imgBotaoVoltar.GestureRecognizers.Add(new TapGestureRecognizer() {
+                Command = new Command(() =>
+                {
+                    Navigation.PopAsync(true);
+                })
+            });
+
+            stackPrincipal.Children.Add(imgBg);
+            stackPrincipal.Children.Add(imgBotaoLeilaoVeiculos);
+            stackPrincipal.Children.Add(imgBotaoLeilaoImoveis);
+            stackPrincipal.Children.Add(imgBotaoLeilaoMateriais);
+            stackPrincipal.Children.Add(imgBotaoLeilaoEncerrados);
+            stackPrincipal.Children.Add(imgBotaoVoltar);
+
+            var scrView = new ScrollView()
+            {
+                Content = stackPrincipal
+            };
+
+            Content = scrView;
+        }
+
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelriTor
+{
+    enum Filtros
+    {
+        Veiculos,
+        Imoveis,
+        Materiais,
+        Encerrados
+    }
+}

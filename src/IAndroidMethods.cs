@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace VelriTor
+{
+    public interface IAndroidMethods
+    {
+        void CloseApp();
+    }
+}
