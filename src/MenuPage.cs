@@ -2,6 +2,7 @@ using VelriTor.Models;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using Menu = VelriTor.Models.Menu;
 
 namespace VelriTor
 {
