@@ -44,6 +44,20 @@ namespace VelriTor.Dispositivo
             protected override void DisableTimer() => ligado = false;
         }
 
+        // The app's private storage (Xamarin.Forms keeps its image cache there): a folder under temp.
+        class Armazenamento : IIsolatedStorageFile
+        {
+            readonly string raiz = Path.Combine(Path.GetTempPath(), "velritor-dispositivo");
+            string Caminho(string caminho) => Path.Combine(raiz, caminho);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Caminho(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Caminho(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Caminho(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Caminho(path))));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Caminho(path), mode, access, share));
+        }
+
         readonly object trava = new object();
         readonly Queue<Action> fila = new Queue<Action>();
         readonly List<Temporizador> temporizadores = new List<Temporizador>();
@@ -424,7 +438,7 @@ namespace VelriTor.Dispositivo
             return new MemoryStream(await cliente.GetByteArrayAsync(uri, cancellationToken));
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("O aparelho simulado não tem armazenamento isolado.");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Armazenamento();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("[navegador] abrindo " + uri);
 
