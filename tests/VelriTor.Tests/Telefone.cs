@@ -55,6 +55,17 @@ namespace VelriTor.Tests
 
         public string Digitar(string campo, string texto) => Enviar(Numero("campo (" + campo + ")") + " " + texto);
 
+        public void Entrar(string apelido, string senha)
+        {
+            Enviar("menu");
+            Tocar("Login");
+            Digitar("Apelido", apelido);
+            Digitar("Senha", senha);
+            Tocar("(Entrar)");
+            Enviar("");
+            Enviar("menu");
+        }
+
         string Numero(string texto)
         {
             var linha = historico.Split('\n').Last(l => Regex.IsMatch(l, @"^\[\d+\]\s+.*" + Regex.Escape(texto)));

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace VelriTor.Tests
+{
+    // The web service stand-in on a free 127.0.0.1 port, counting the requests to each page.
+    public sealed class Servico : IDisposable
+    {
+        readonly WebApplication app;
+        public string Raiz { get; }
+        public int Pedidos(string pagina) => pedidos.Count(p => p.EndsWith(pagina));
+        readonly System.Collections.Concurrent.ConcurrentBag<string> pedidos = new System.Collections.Concurrent.ConcurrentBag<string>();
+
+        public Servico()
+        {
+            app = Servidor.Program.Criar(new[] { "0" });
+            app.Use((HttpContext contexto, RequestDelegate proximo) =>
+            {
+                pedidos.Add(contexto.Request.Path.Value);
+                return proximo(contexto);
+            });
+            app.StartAsync().Wait();
+            Raiz = app.Urls.First();
+        }
+
+        public string[] Enderecos => new[] { Raiz + "/homesite/webservice/mobile/", Raiz };
+
+        // Addresses where nothing answers: the web service is down.
+        public static string[] ForaDoAr()
+        {
+            var ouvinte = new TcpListener(IPAddress.Loopback, 0);
+            ouvinte.Start();
+            var raiz = "http://127.0.0.1:" + ((IPEndPoint)ouvinte.LocalEndpoint).Port;
+            ouvinte.Stop();
+            return new[] { raiz + "/homesite/webservice/mobile/", raiz };
+        }
+
+        public void Dispose() => app.StopAsync().Wait();
+    }
+}
