@@ -85,7 +85,7 @@ namespace VelriTor.Dispositivo
                 {
                     if (ExecutarPendente())
                         continue;
-                    if (operacoes == 0 || alertas.Count > 0)
+                    if (operacoes <= alertas.Count)
                     {
                         Mostrar();
                         bool chegou;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -38,6 +40,17 @@ namespace VelriTor.Tests
             var raiz = "http://127.0.0.1:" + ((IPEndPoint)ouvinte.LocalEndpoint).Port;
             ouvinte.Stop();
             return new[] { raiz + "/homesite/webservice/mobile/", raiz };
+        }
+
+        // What another client does meanwhile, from another phone: a POST to one of the service's pages.
+        public string Postar(string pagina, params string[] campos)
+        {
+            using var cliente = new HttpClient();
+            var formulario = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < campos.Length; i += 2)
+                formulario.Add(new KeyValuePair<string, string>(campos[i], campos[i + 1]));
+            var resposta = cliente.PostAsync(Enderecos[0] + "shared/" + pagina, new FormUrlEncodedContent(formulario)).Result;
+            return resposta.Content.ReadAsStringAsync().Result;
         }
 
         public void Dispose() => app.StopAsync().Wait();
