@@ -9,7 +9,6 @@
  * An open alert takes the next line: "s" for its accept button, anything else for the cancel one.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -282,10 +281,10 @@ namespace VelriTor.Dispositivo
                     break;
                 case Entry entrada:
                     var texto = entrada.IsPassword ? new string('*', entrada.Text?.Length ?? 0) : entrada.Text;
-                    Linha(tela, Numero(t => entrada.Text = t), Campo(entrada.Placeholder, texto));
+                    Linha(tela, Numero(t => entrada.Text = t ?? entrada.Text), Campo(entrada.Placeholder, texto));
                     break;
                 case Editor editor:
-                    Linha(tela, Numero(t => editor.Text = t), Campo(editor.Placeholder, editor.Text));
+                    Linha(tela, Numero(t => editor.Text = t ?? editor.Text), Campo(editor.Placeholder, editor.Text));
                     break;
                 case Button botao:
                     Linha(tela, botao.IsEnabled ? Numero(_ => botao.SendClicked()) : "     ", "(" + botao.Text + ")" + (botao.IsEnabled ? "" : " desativado"));
@@ -362,7 +361,7 @@ namespace VelriTor.Dispositivo
             var partes = recebida.Split(new[] { ' ' }, 2);
             if (int.TryParse(partes[0], out int numero) && numero >= 1 && numero <= acoes.Count)
             {
-                acoes[numero - 1](partes.Length > 1 ? partes[1] : "");
+                acoes[numero - 1](partes.Length > 1 ? partes[1] : null);
                 return;
             }
             Console.WriteLine("? Digite o número de um elemento, \"N texto\", menu ou voltar.");
