@@ -298,21 +298,23 @@ namespace VelriTor.Servidor
                 return Resposta(lote, cliente, true, true, "O valor limite deve ser de pelo menos " + lote.ValorInicial + ".");
             if (maior != null && limite <= maior.Valor)
                 return Resposta(lote, cliente, true, true, "O valor limite deve ser maior que o lance atual de " + Moeda(maior.Valor) + ".");
-            limites.RemoveAll(l => l.Lote == lote && l.Cliente == cliente);
+            limites.RemoveAll(DoCliente(lote, cliente));
             limites.Add(new LimiteAutomatico { Lote = lote, Cliente = cliente, Limite = limite });
             ResponderAutomaticos(lote);
             return Resposta(lote, cliente, true, true, "Lance automático gravado: o sistema lançará por você até " + Moeda(limite) + ".");
         }
 
+        static Predicate<LimiteAutomatico> DoCliente(LoteDados lote, ClienteDados cliente) => l => l.Lote == lote && l.Cliente == cliente;
+
         public string LimiteGravado(string leilaoId, string numero, string clienteId)
         {
-            var limite = limites.FirstOrDefault(l => l.Lote == Lote(leilaoId, numero) && l.Cliente == Cliente(clienteId));
+            var limite = limites.Find(DoCliente(Lote(leilaoId, numero), Cliente(clienteId)));
             return limite == null ? "" : limite.Limite.ToString("N2", br);
         }
 
         public string RemoverLimite(string leilaoId, string numero, string clienteId)
         {
-            var removidos = limites.RemoveAll(l => l.Lote == Lote(leilaoId, numero) && l.Cliente == Cliente(clienteId));
+            var removidos = limites.RemoveAll(DoCliente(Lote(leilaoId, numero), Cliente(clienteId)));
             return removidos > 0 ? "1" : "0";
         }
     }
