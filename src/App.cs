@@ -104,6 +104,10 @@ namespace VelriTor
                             await this.DisplayAlert("Atenção", "Habilitação não efetivada.\n\nVerifique o status de seu cadastro em nosso site.", "OK");
                         }
                     }
+                    else
+                    {
+                        await this.DisplayAlert("Atenção", "Ocorreu um erro ao tentar efetuar a habilitação.", "OK");
+                    }
                 }
             }catch(Exception exc){
                 await this.DisplayAlert("Atenção", exc.Message, "OK");
@@ -119,7 +123,7 @@ namespace VelriTor
         ActivityIndicator indicator;
         protected override bool OnBackButtonPressed()
         {
-            this.Navigation.PushAsync(new FiltroPage());
+            this.Navigation.PopAsync(true);
             return true;
         }
         public LeiloesPage (int filtro)
@@ -207,7 +211,7 @@ namespace VelriTor
             if( App.clienteLogado.ClienteId > 0 ){
                 var objHabilitado = App.clienteLogado.Habilitacoes.Where(x => x.LeilaoId == leilao.LeilaoId).FirstOrDefault();
                 if( objHabilitado != null ){
-                    this.uriPregao = App.uriPregao + "/clientes/redirecionaleilao/token/"+leilao.LeilaoId+"&"+App.clienteLogado.ClienteId+"&"+objHabilitado.HabilitacaoId+"&"+App.clienteLogado.Apelido+"&isapp=1";
+                    this.uriPregao = App.uriPregao + "/clientes/redirecionaleilao/token/"+leilao.LeilaoId+"&"+App.clienteLogado.ClienteId+"&"+objHabilitado.HabilitacaoId+"&"+Uri.EscapeDataString(App.clienteLogado.Apelido)+"&isapp=1";
                 }
             }
 

@@ -8,8 +8,8 @@ namespace VelriTor
 {
     public partial class App : Application
     {
-        public static string webservice = "http://www.auctions-online.example/homesite/webservice/mobile/";
-        public static string uriPregao = "http://auction.auctions-online.example";
+        public static string webservice = "https://www.auctions-online.example/homesite/webservice/mobile/";
+        public static string uriPregao = "https://auction.auctions-online.example";
         public static string emailContato = "contact@auctions-online.example";
         /// <summary>
         /// Created empty at startup so it is not null before anyone logs in.

@@ -60,9 +60,8 @@ namespace VelriTor
 
         protected override bool OnBackButtonPressed()
         {
-            // Pushes a new MainPage rather than going back, so the navigation stack grows with
-            // each back press.
-            Navigation.PushAsync(new MainPage());
+            // Goes back to a new home as the Detail, as the menu's Home does, so the stack doesn't grow.
+            ((MasterDetailPage)Application.Current.MainPage).Detail = new NavigationPage(new MainPage());
             // Returning true tells Xamarin.Forms the press was handled, which suppresses the
             // default back navigation.
             return true;

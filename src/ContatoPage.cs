@@ -20,7 +20,7 @@ namespace VelriTor
 
         protected override bool OnBackButtonPressed ()
         {
-            Navigation.PushAsync (new MainPage ());
+            ((MasterDetailPage)Application.Current.MainPage).Detail = new NavigationPage(new MainPage());
             return true;
         }
 

@@ -15,7 +15,7 @@ namespace VelriTor
 
         protected override bool OnBackButtonPressed ()
         {
-            Navigation.PushAsync (new MainPage ());
+            ((MasterDetailPage)Application.Current.MainPage).Detail = new NavigationPage(new MainPage());
             return true;
         }
 
@@ -116,10 +116,13 @@ namespace VelriTor
 
         void Lv_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (lstv.SelectedItem == null)
+                return;
             try
             {
                 var item = lstv.SelectedItem as Endereco;
                 Navigation.PushModalAsync(new EnderecoDetailPage(item));
+                lstv.SelectedItem = null;
             }
             catch (Exception ex)
             {

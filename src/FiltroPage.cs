@@ -8,7 +8,7 @@ namespace VelriTor
 
         protected override bool OnBackButtonPressed ()
         {
-            Navigation.PushAsync (new MainPage ());
+            ((MasterDetailPage)Application.Current.MainPage).Detail = new NavigationPage(new MainPage());
             return true;
         }
 

@@ -21,6 +21,7 @@ namespace VelriTor
         ListView listLances;
         Label lblMaiorValor_, lblMaiorValorApelido, lblMaiorValorData, lbStatus;
         Button btnLancar;
+        bool erroLances;
         
         protected override bool OnBackButtonPressed()
         {
@@ -340,10 +341,14 @@ namespace VelriTor
                             lblMaiorValorApelido.Text = "Aguardando lances...";
                         }
                     }
+                    erroLances = false;
                 }
             }
             catch
             {
+                if (erroLances)
+                    return;
+                erroLances = true;
                 await DisplayAlert("Atenção", "Ocorreu um erro ao tentar carregar os lances.", "OK");
 
             }

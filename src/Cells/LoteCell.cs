@@ -79,7 +79,8 @@ namespace VelriTor.Cells
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
 
-            stackPrincipal.Children.Add(wvDescricao);
+            stackDescricao.Children.Add(lbDescricao);
+            stackPrincipal.Children.Add(stackDescricao);
 
             Label lbLanceInicial = new Label()
             {

@@ -6,6 +6,7 @@ namespace VelriTor.Util
     public class RecurringTask
     {
         private bool _isRecurringTaskRunning;
+        private int _generation;
         private readonly Action _task;
         private readonly TimeSpan _interval;
 
@@ -23,10 +24,11 @@ namespace VelriTor.Util
             }
 
             _isRecurringTaskRunning = true;
+            var generation = ++_generation;
 
             Device.StartTimer(_interval, () =>
             {
-                if (_isRecurringTaskRunning)
+                if (_isRecurringTaskRunning && generation == _generation)
                 {
                     _task();
                     return true;

@@ -5,7 +5,7 @@
  *   N         taps element N (button, tappable label or image, list row)
  *   N text    types text into entry N
  *   menu      opens or closes the menu
- *   voltar    presses the back button
+ *   voltar    presses the back button (unhandled on the first page, it closes the app, as on Android)
  * An open alert takes the next line: "s" for its accept button, anything else for the cancel one.
  */
 using System;
@@ -379,6 +379,8 @@ namespace VelriTor.Dispositivo
                 md.IsPresented = false;
             else if (pagina.Parent is NavigationPage nav && nav.StackDepth > 1)
                 nav.PopAsync();
+            else
+                Encerrar();
         }
 
         // ---- SynchronizationContext: the device's main thread ----

@@ -80,6 +80,8 @@ namespace VelriTor.Tests
             var mapa = telefone.Tocar("Pátio Utinga");
             Assert.Contains("=== Pátio Utinga ===", mapa);
             Assert.Contains("web https://www.google.com.br/maps/place/Av.+Exemplo,+300+-+Centro,+Santo+Andr%C3%A9+-+SP/@-23.6100000,-46.5400000,17z", mapa);
+            telefone.Enviar("voltar");
+            Assert.Contains("=== Pátio Utinga ===", telefone.Tocar("Pátio Utinga"));
         }
 
         [Fact]
@@ -98,7 +100,7 @@ namespace VelriTor.Tests
         [InlineData("Cadastro")]
         [InlineData("Contato")]
         [InlineData("Endereços")]
-        public void VoltarNasPaginasDoMenuTrazUmaNovaHome(string opcao)
+        public void VoltarNasPaginasDoMenuTrazAHomeESaiDela(string opcao)
         {
             using var telefone = new Telefone();
             telefone.Enviar("menu");
@@ -106,8 +108,10 @@ namespace VelriTor.Tests
             telefone.Enviar("menu");
             Assert.Contains("=== Home ===", telefone.Enviar("voltar"));
             var detail = (NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail;
-            Assert.Equal(2, detail.StackDepth);
+            Assert.Equal(1, detail.StackDepth);
             Assert.IsType<MainPage>(detail.CurrentPage);
+            telefone.Enviar("voltar");
+            Assert.True(telefone.Encerrado);
         }
     }
 }

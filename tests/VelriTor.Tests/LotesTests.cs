@@ -28,8 +28,8 @@ namespace VelriTor.Tests
             telefone.Tocar(Veiculos);
             var lotes = telefone.Tocar(Seguradoras);
             Assert.Contains("=== 22/12/2026 - 10:00 ===", lotes);
-            Assert.Contains("Lote: 001 Lance Inicial: R$ 15.000,00 Incremento Mínimo: R$ 200,00", lotes);
-            Assert.Contains("Lote: 002 Lance Inicial: R$ 8.000,00 Incremento Mínimo: R$ 100,00", lotes);
+            Assert.Contains("Lote: 001 VW Gol 1.0 2015 prata, flex, 4 portas Lance Inicial: R$ 15.000,00 Incremento Mínimo: R$ 200,00", lotes);
+            Assert.Contains("Lote: 002 Fiat Uno Mille 2012 branco, 2 portas Lance Inicial: R$ 8.000,00 Incremento Mínimo: R$ 100,00", lotes);
             telefone.Enviar("menu");
             telefone.Tocar("Buscar");
             telefone.Enviar("menu");
@@ -53,6 +53,11 @@ namespace VelriTor.Tests
             servico.Postar("clienteLance.asp", "LeilaoId", "101", "Lote", "001", "ClienteId", "1");
             Thread.Sleep(6500);
             Assert.Contains("R$ 15.200,00 ana", telefone.Saida());
+            App.webservice = Servico.ForaDoAr()[0];
+            Thread.Sleep(10500);
+            Assert.Contains("Ocorreu um erro ao tentar carregar os lances.", telefone.Saida());
+            Assert.DoesNotContain("carregar os lances", telefone.Enviar(""));
+            App.webservice = servico.Enderecos[0];
             Assert.Contains("=== 22/12/2026 - 10:00 ===", telefone.Enviar("voltar"));
             var pedidos = servico.Pedidos("listarLances.asp");
             Thread.Sleep(6500);

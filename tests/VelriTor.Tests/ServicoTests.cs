@@ -1,3 +1,4 @@
+using Xamarin.Forms;
 using Xunit;
 
 namespace VelriTor.Tests
@@ -17,6 +18,7 @@ namespace VelriTor.Tests
             Assert.Contains("Leilão de veículos de financeiras", veiculos);
             Assert.DoesNotContain("frotas", veiculos);
             Assert.Contains("=== Leilões ===", telefone.Enviar("voltar"));
+            Assert.Equal(2, ((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).StackDepth);
             var encerrados = telefone.Tocar("botaoEncerrados.jpg");
             Assert.Contains("Leilão de veículos de frotas", encerrados);
             Assert.Contains("Encerrado", encerrados);
