@@ -19,7 +19,7 @@ namespace VelriTor
         StackLayout stackPrincipal;
         CarouselView carouselView;
         ListView listLances;
-        Label lblMaiorValor_, lblMaiorValorApelido, lblMaiorValorData, lbStatus;
+        Label lblMaiorValorLance, lblMaiorValorApelido, lblMaiorValorData, lbStatus;
         Button btnLancar;
         bool erroLances;
         
@@ -59,7 +59,7 @@ namespace VelriTor
                 Source = "swipe2.png",
             });
 
-            var lblLote_ = new Label {  FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+            var lblLote = new Label {  FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                 Text = "Lote: " };
             var lblNumeroLote = new Label { FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
                 HorizontalTextAlignment = TextAlignment.Center,
@@ -70,14 +70,14 @@ namespace VelriTor
                 Text = "Increm.: " + loteSelecionado.ValorIncremento };
 
             var stackInicialIncremento = new StackLayout { WidthRequest = 160 };
-            stackInicialIncremento.Children.Add(lblLote_);
+            stackInicialIncremento.Children.Add(lblLote);
             stackInicialIncremento.Children.Add(lblNumeroLote);
             stackInicialIncremento.Children.Add(lblInicial);
             stackInicialIncremento.Children.Add(lblIncremento);
 
             var lblMaiorValor = new Label {  FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                 Text = "Maior Valor: " };
-            lblMaiorValor_ = new Label { FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+            lblMaiorValorLance = new Label { FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                 HorizontalTextAlignment = TextAlignment.Center,
             };
             lblMaiorValorApelido = new Label {  FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -86,11 +86,11 @@ namespace VelriTor
             lblMaiorValorData = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 Margin = new Thickness(0d, 0d, 0d, 0d)
             };
-            var stackLanceInfo2 = new StackLayout{ WidthRequest = 160 };
-            stackLanceInfo2.Children.Add(lblMaiorValor);
-            stackLanceInfo2.Children.Add(lblMaiorValor_);
-            stackLanceInfo2.Children.Add(lblMaiorValorApelido);
-            stackLanceInfo2.Children.Add(lblMaiorValorData);
+            var stackMaiorValor = new StackLayout{ WidthRequest = 160 };
+            stackMaiorValor.Children.Add(lblMaiorValor);
+            stackMaiorValor.Children.Add(lblMaiorValorLance);
+            stackMaiorValor.Children.Add(lblMaiorValorApelido);
+            stackMaiorValor.Children.Add(lblMaiorValorData);
 
             var stackInicialMaiorValor = new StackLayout
             {
@@ -100,7 +100,7 @@ namespace VelriTor
                 Margin = new Thickness(4, 4, 4, 4),
             };
             stackInicialMaiorValor.Children.Add(stackInicialIncremento);
-            stackInicialMaiorValor.Children.Add(stackLanceInfo2);
+            stackInicialMaiorValor.Children.Add(stackMaiorValor);
             stackPrincipal.Children.Add(stackInicialMaiorValor);
 
             lbStatus = new Label
@@ -151,30 +151,30 @@ namespace VelriTor
                 }
                 await Navigation.PushModalAsync(new LoteLanceAutoPage(loteSelecionado, this));
             };
-            var btnVoltar_ = new Button
+            var btnVoltar = new Button
             {
                 Text = "Voltar",
                 BackgroundColor = App.corFundoBotaoPadrao,
                 TextColor = App.corTextoBotaoPadrao,
                 Margin = new Thickness(4, 4, 4, 0)
             };
-            btnVoltar_.Clicked += (e, x) => 
+            btnVoltar.Clicked += (e, x) => 
             {
                 timer.Stop();
                 Navigation.PopModalAsync();
             };
             stackPrincipal.Children.Add(btnLancar);
             stackPrincipal.Children.Add(btnLanceAuto);
-            stackPrincipal.Children.Add(btnVoltar_);
+            stackPrincipal.Children.Add(btnVoltar);
 
 
-            var aux5 = (loteSelecionado.Descricao.Length - 140) / 40;
+            var linhasDescricao = (loteSelecionado.Descricao.Length - 140) / 40;
 
             var wbSobreLote = new WebView
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
-                HeightRequest = (aux5 < 3 ? 3 : aux5) * 25
+                HeightRequest = (linhasDescricao < 3 ? 3 : linhasDescricao) * 25
             };
             if (loteSelecionado.Descricao.Contains("video_youtube"))
             {
@@ -187,14 +187,14 @@ namespace VelriTor
             stackPrincipal.Children.Add(wbSobreLote);
 
 
-            var info = new Label
+            var lblInfoIlustrativo = new Label
             {
                 Text = loteSelecionado.InfoIlustrativo,
                 FontAttributes = FontAttributes.Bold,
                 Margin = new Thickness(0, 0, 0, -2),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
             };
-            var info2 = new Label
+            var lblInfoDespesa = new Label
             {
                 Text = loteSelecionado.InfoDespesa,
                 FontAttributes = FontAttributes.Bold,
@@ -202,14 +202,14 @@ namespace VelriTor
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
             };
 
-            var info3 = new Label
+            var lblInfoRemocao = new Label
             {
                 Text = loteSelecionado.InfoRemocao,
                 FontAttributes = FontAttributes.Bold,
                 Margin = new Thickness(0, 0, 0, -2),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
             };
-            var info4 = new Label
+            var lblInfoVisita = new Label
             {
                 Text = loteSelecionado.InfoVisita,
                 FontAttributes = FontAttributes.Bold,
@@ -217,20 +217,20 @@ namespace VelriTor
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
             };
 
-            StackLayout InfoLote_ = new StackLayout
+            StackLayout stackInfoLote = new StackLayout
             {
                 Padding = new Thickness(4, 4, 4, 4),
                 Margin = new Thickness(4, 4, 4, 4),
             };
-            InfoLote_.Children.Add(info);
-            if (loteSelecionado.InfoDespesa != "") InfoLote_.Children.Add(info2);
-            if (loteSelecionado.InfoRemocao != "") InfoLote_.Children.Add(info3);
-            if (loteSelecionado.InfoVisita != "") InfoLote_.Children.Add(info4);
-            stackPrincipal.Children.Add(InfoLote_);
+            stackInfoLote.Children.Add(lblInfoIlustrativo);
+            if (loteSelecionado.InfoDespesa != "") stackInfoLote.Children.Add(lblInfoDespesa);
+            if (loteSelecionado.InfoRemocao != "") stackInfoLote.Children.Add(lblInfoRemocao);
+            if (loteSelecionado.InfoVisita != "") stackInfoLote.Children.Add(lblInfoVisita);
+            stackPrincipal.Children.Add(stackInfoLote);
 
 
 
-            var aux5_ = (loteSelecionado.Observacoes.Length - 140) / 45;
+            var linhasObservacoes = (loteSelecionado.Observacoes.Length - 140) / 45;
 
 
             var wbObservacoes = new WebView
@@ -241,7 +241,7 @@ namespace VelriTor
                 {
                     Html = loteSelecionado.Observacoes,
                 },
-                HeightRequest = (aux5_ < 3 ? 3 : aux5_) * 22
+                HeightRequest = (linhasObservacoes < 3 ? 3 : linhasObservacoes) * 22
             };
             stackPrincipal.Children.Add(wbObservacoes);
 
@@ -253,10 +253,9 @@ namespace VelriTor
                 Text = "Lista de Lances",
                 HeightRequest = 50
             };
-            var cpView = new DataTemplate(typeof(LanceCell));
             listLances = new ListView
             {
-                ItemTemplate = cpView,
+                ItemTemplate = new DataTemplate(typeof(LanceCell)),
                 HasUnevenRows = true
             };
             ListarLances();
@@ -331,7 +330,7 @@ namespace VelriTor
                             loteSelecionado.Lances = contentJsonConvertido;
 
                             loteSelecionado.UltimoLance = contentJsonConvertido[0];
-                            lblMaiorValor_.Text = loteSelecionado.UltimoLance.ValorLance;
+                            lblMaiorValorLance.Text = loteSelecionado.UltimoLance.ValorLance;
                             lblMaiorValorApelido.Text = "Apelido: " + loteSelecionado.UltimoLance.Apelido;
                             lblMaiorValorData.Text = loteSelecionado.UltimoLance.DataLance;
                             lbStatus.Text = loteSelecionado.UltimoLance.StatusLote;
