@@ -20,12 +20,12 @@ namespace VelriTor.Cells
 
             var dataLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)) };
             dataLabel.SetBinding(Label.TextProperty, "DataLance");
-            var lanceDataView2 = new StackLayout { WidthRequest = 110 };
-            lanceDataView2.Children.Add(dataLabel);
+            var dataView = new StackLayout { WidthRequest = 110 };
+            dataView.Children.Add(dataLabel);
 
             lanceDataView.Children.Add(lanceValorView);
             lanceDataView.Children.Add(apelidoView);
-            lanceDataView.Children.Add(lanceDataView2);
+            lanceDataView.Children.Add(dataView);
 
             this.View = lanceDataView;
         }

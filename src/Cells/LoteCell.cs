@@ -6,7 +6,7 @@ namespace VelriTor.Cells
     {
         StackLayout stackPrincipal, stackLote, stackImagem, stackDescricao, stackValores, stackColuna1, 
                     stackColuna2;
-        Label lbLote, lbDescricao;
+        Label lbNumeroLote, lbDescricao;
         Image imgLote;
 
         public LoteCell ()
@@ -18,18 +18,18 @@ namespace VelriTor.Cells
                 Margin = new Thickness(0,0,0, 20)
             };
 
-            Label lbNumeroLote = new Label() {
+            Label lbLote = new Label() {
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                 FontAttributes = FontAttributes.Bold,
                 Text = "Lote: "
             };
 
-            lbLote = new Label() {
+            lbNumeroLote = new Label() {
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                 FontAttributes = FontAttributes.Bold
             };
 
-            lbLote.SetBinding(Label.TextProperty, "LoteNumero");          
+            lbNumeroLote.SetBinding(Label.TextProperty, "LoteNumero");          
 
             stackLote = new StackLayout() {
                 Orientation = StackOrientation.Horizontal,
@@ -39,8 +39,8 @@ namespace VelriTor.Cells
             };
             
 
-            stackLote.Children.Add(lbNumeroLote);
-            stackLote.Children.Add(lbLote);           
+            stackLote.Children.Add(lbLote);
+            stackLote.Children.Add(lbNumeroLote);           
 
             stackPrincipal.Children.Add(stackLote);        
 
