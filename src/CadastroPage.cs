@@ -2,7 +2,7 @@
  * Shows a static page telling customers to register on the website and listing the documents
  * required from individuals and companies before their registration is permanently approved.
  * Everything is built once in the constructor as three centred labels in a vertical stack. The
- * hardware back button is overridden to push a fresh MainPage instead of popping this page.
+ * hardware back button is overridden to make a fresh MainPage the Detail instead of popping this page.
  */
 using System;
 
@@ -17,15 +17,15 @@ namespace VelriTor
         {
             stackPrincipal = new StackLayout { Orientation = StackOrientation.Vertical };
 
-            // text1 is assembled by appending paragraphs, each followed by two platform newlines
+            // bodyText is assembled by appending paragraphs, each followed by two platform newlines
             // so the label shows a blank line between them. The last item ends with a tab and a
             // single newline instead.
-            string text1 = "Faça seu cadastro e envie os documentos necessários para aprovação através de nosso web site." + System.Environment.NewLine + System.Environment.NewLine;
-            text1 = text1 + "A liberação definitiva e permanente de seu cadastro para participação nos leilões, somente será efetivada após o envio dos documentos abaixo:" + System.Environment.NewLine + System.Environment.NewLine;
-            text1 = text1 + "- (Pessoa Fisica: RG, CPF ou CNH e comprovante de residência atual)." + System.Environment.NewLine + System.Environment.NewLine;
-            text1 = text1 + "- (Pessoa Juridica: CNPJ, contrato social e ultima alteração, RG, CPF ou CNH dos sócios e comprovante de residência).\t" + System.Environment.NewLine;
+            string bodyText = "Faça seu cadastro e envie os documentos necessários para aprovação através de nosso web site." + System.Environment.NewLine + System.Environment.NewLine;
+            bodyText = bodyText + "A liberação definitiva e permanente de seu cadastro para participação nos leilões, somente será efetivada após o envio dos documentos abaixo:" + System.Environment.NewLine + System.Environment.NewLine;
+            bodyText = bodyText + "- (Pessoa Fisica: RG, CPF ou CNH e comprovante de residência atual)." + System.Environment.NewLine + System.Environment.NewLine;
+            bodyText = bodyText + "- (Pessoa Juridica: CNPJ, contrato social e ultima alteração, RG, CPF ou CNH dos sócios e comprovante de residência).\t" + System.Environment.NewLine;
 
-            var text1Label = new Label
+            var titleLabel = new Label
             {
                 HorizontalTextAlignment = TextAlignment.Center,
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
@@ -39,7 +39,7 @@ namespace VelriTor
             {
                 HorizontalTextAlignment = TextAlignment.Center,
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
-                Text = text1,
+                Text = bodyText,
                 Margin = new Thickness(0, 10, 0, 20)
             };
 
@@ -51,7 +51,7 @@ namespace VelriTor
                 Margin = new Thickness(0, 10, 0, 10)
             };
 
-            stackPrincipal.Children.Add(text1Label);
+            stackPrincipal.Children.Add(titleLabel);
             stackPrincipal.Children.Add(bodyLabel);
             stackPrincipal.Children.Add(footerLabel);
 

@@ -2,7 +2,7 @@
  * Builds a modal screen that posts an e-mail address to the web service's password-recovery script
  * and shows the server's reply text. The layout mirrors the login screen: a background image, then
  * a padded stack with the field and buttons, inside a ScrollView. The Reenviar Senha handler
- * disables the shared btnLogin field and calls RecuperarSenha without awaiting it, and that method
+ * disables the shared btnReenviar field and calls RecuperarSenha without awaiting it, and that method
  * re-enables the button when it is done. A successful status displays the raw response body as the
  * alert message and closes the modal; an exception shows a fixed error message and also closes it.
  */
@@ -17,10 +17,10 @@ namespace VelriTor
     public class ClienteLoginGetSenhaPage : ContentPage
     {
         /// <summary>
-        /// Named btnLogin but holds the resend button; it is a field so RecuperarSenha can
+        /// The resend button; it is a field so RecuperarSenha can
         /// re-enable it.
         /// </summary>
-        Button btnLogin;
+        Button btnReenviar;
         public ClienteLoginGetSenhaPage()
         {
             this.Title = "Recuperar Senha";
@@ -46,7 +46,7 @@ namespace VelriTor
                 PlaceholderColor = Color.Gray
             };
 
-            btnLogin = new Button
+            btnReenviar = new Button
             {
                 Text = "Reenviar Senha",
                 BackgroundColor = App.corFundoBotaoPadrao,
@@ -54,7 +54,7 @@ namespace VelriTor
             };
 
 
-            btnLogin.Clicked += (e, x) =>
+            btnReenviar.Clicked += (e, x) =>
             {
                 string email = txEmail.Text;
                 // A null or empty address does nothing and shows no message; the text's format is
@@ -63,13 +63,13 @@ namespace VelriTor
                 {
                     // Stays disabled until the request ends, so further taps cannot resend it in
                     // the meantime.
-                    btnLogin.IsEnabled = false;
+                    btnReenviar.IsEnabled = false;
                     RecuperarSenha(email);
                 }
             };
             
 
-            Button button = new Button
+            Button btnVoltar = new Button
             {
                 Text = "Voltar",
                 BackgroundColor = App.corFundoBotaoPadrao,
@@ -77,14 +77,14 @@ namespace VelriTor
             };
 
 
-            button.Clicked += (e, x) => {
+            btnVoltar.Clicked += (e, x) => {
                 Navigation.PopModalAsync();
             };
 
             stackPage.Children.Add(lbText);
             stackPage.Children.Add(txEmail);
-            stackPage.Children.Add(btnLogin);
-            stackPage.Children.Add(button);
+            stackPage.Children.Add(btnReenviar);
+            stackPage.Children.Add(btnVoltar);
 
             stackPrincipal.Children.Add(stackPage);
 
@@ -115,14 +115,14 @@ namespace VelriTor
                     }
 
                     // Also reached after a non-success status, in which case no alert is shown.
-                    btnLogin.IsEnabled = true;
+                    btnReenviar.IsEnabled = true;
                 }
             }
             catch (Exception)
             {
                 // After the alert, failures close this modal and return to the page beneath it.
                 await DisplayAlert("Atenção", "Ocorreu um erro ao tentar enviar a senha.", "OK");
-                btnLogin.IsEnabled = true;
+                btnReenviar.IsEnabled = true;
                 await Navigation.PopModalAsync(true);
             }
         }

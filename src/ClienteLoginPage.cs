@@ -93,14 +93,14 @@ namespace VelriTor
                 Navigation.PushModalAsync(new ClienteLoginGetSenhaPage());
             };
 
-            Button button = new Button
+            Button btnVoltar = new Button
             {
                 Text = "Voltar",
                 BackgroundColor = App.corFundoBotaoPadrao,
                 TextColor = App.corTextoBotaoPadrao
             };
 
-            button.Clicked += (e, x) => {
+            btnVoltar.Clicked += (e, x) => {
                 Navigation.PopModalAsync();
             };
             
@@ -109,7 +109,7 @@ namespace VelriTor
             stackPage.Children.Add(txSenha);
             stackPage.Children.Add(btnLogin);
             stackPage.Children.Add(btnGetSenha);
-            stackPage.Children.Add(button);
+            stackPage.Children.Add(btnVoltar);
 
             stackPrincipal.Children.Add(stackPage);
 

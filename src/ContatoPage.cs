@@ -49,63 +49,63 @@ namespace VelriTor
                 BackgroundColor = Color.FromRgb (238, 238, 238),
             };
 
-            Label lblTel1 = new Label {
+            Label lblCobranca = new Label {
                 Text = "DEPTO.  DE COBRANÇA",
                 FontAttributes = FontAttributes.Bold,
                 Margin = new Thickness (0, 0, 0, -4)
             };
 
-            Label lblTel2 = new Label {
+            Label lblTelCobranca = new Label {
                 Text = "(11) 5555-0107 / FAX: (11) 5555-0106",
                 BackgroundColor = Color.FromRgb (219, 219, 219),
                 Margin = new Thickness (0, 0, 0, 4)
             };
-            lblTel2.GestureRecognizers.Add (new TapGestureRecognizer () {
+            lblTelCobranca.GestureRecognizers.Add (new TapGestureRecognizer () {
                 Command = new Command (() => {
                     EfetuarChamada ("+551155550107");
                 })
             });
 
-            Label lblTel3 = new Label {
+            Label lblDocumentacao = new Label {
                 Text = "DEPTO.  DE DOCUMENTAÇÃO",
                 FontAttributes = FontAttributes.Bold,
                 Margin = new Thickness (0, 0, 0, -4)
             };
 
-            Label lblTel4 = new Label {
+            Label lblTelDocumentacao = new Label {
                 Text = "(11) 5555-0105 / FAX: (11) 5555-0104",
                 BackgroundColor = Color.FromRgb (219, 219, 219),
                 Margin = new Thickness (0, 0, 0, 4)
             };
-            lblTel4.GestureRecognizers.Add (new TapGestureRecognizer () {
+            lblTelDocumentacao.GestureRecognizers.Add (new TapGestureRecognizer () {
                 Command = new Command (() => {
                     EfetuarChamada ("+551155550105");
                 })
             });
 
-            Label lblTel5 = new Label {
+            Label lblOutrasInformacoes = new Label {
                 Text = "OUTRAS INFORMAÇÕES",
                 FontAttributes = FontAttributes.Bold,
                 Margin = new Thickness (0, 0, 0, -4)
             };
 
-            Label lblTel6 = new Label {
+            Label lblTelOutrasInformacoes = new Label {
                 Text = "(11) 5555-0100",
                 BackgroundColor = Color.FromRgb (219, 219, 219),
                 Margin = new Thickness (0, 0, 0, 4)
             };
-            lblTel6.GestureRecognizers.Add (new TapGestureRecognizer () {
+            lblTelOutrasInformacoes.GestureRecognizers.Add (new TapGestureRecognizer () {
                 Command = new Command (() => {
                     EfetuarChamada ("+551155550100");
                 })
             });
 
-            stackTels.Children.Add (lblTel1);
-            stackTels.Children.Add (lblTel2);
-            stackTels.Children.Add (lblTel3);
-            stackTels.Children.Add (lblTel4);
-            stackTels.Children.Add (lblTel5);
-            stackTels.Children.Add (lblTel6);
+            stackTels.Children.Add (lblCobranca);
+            stackTels.Children.Add (lblTelCobranca);
+            stackTels.Children.Add (lblDocumentacao);
+            stackTels.Children.Add (lblTelDocumentacao);
+            stackTels.Children.Add (lblOutrasInformacoes);
+            stackTels.Children.Add (lblTelOutrasInformacoes);
 
             stackContato.Children.Add (stackTels);
 
