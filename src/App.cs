@@ -52,15 +52,15 @@ namespace VelriTor
             };
             stack.Children.Add (label);
 
-            var btnEntrar = new Button {
+            var btnAceitar = new Button {
                 Text = "Aceito as condições do leilão",
                 BackgroundColor = App.corFundoBotaoPadrao,
                 TextColor = App.corTextoBotaoPadrao
             };
-            btnEntrar.Clicked += (e, x) => {
+            btnAceitar.Clicked += (e, x) => {
                 this.EfetuarHabilitacao (leilaoId);
             };
-            stack.Children.Add (btnEntrar);
+            stack.Children.Add (btnAceitar);
 
             var btnCancelar = new Button {
                 Text = "Voltar",
@@ -130,9 +130,9 @@ namespace VelriTor
         {
             string titulo = "";
             switch(filtro){
-                case 0: titulo = "Veículos"; break;
-                case 1: titulo = "Imóveis"; break;
-                case 2: titulo = "Materiais"; break;
+                case (int)Filtros.Veiculos: titulo = "Veículos"; break;
+                case (int)Filtros.Imoveis: titulo = "Imóveis"; break;
+                case (int)Filtros.Materiais: titulo = "Materiais"; break;
                 default: titulo = "Encerrados"; break;
             }
             this.Title = titulo;
@@ -144,11 +144,10 @@ namespace VelriTor
             {
                 Orientation = StackOrientation.Vertical
             };
-            var dtfmtView = new DataTemplate(typeof(Cells.LeilaoCell));
             this.lstv = new ListView()
             {
                 HasUnevenRows = true,
-                ItemTemplate = dtfmtView
+                ItemTemplate = new DataTemplate(typeof(Cells.LeilaoCell))
             };
             this.stackPrincipal.Children.Add(this.indicator);
             this.stackPrincipal.Children.Add(this.lstv);

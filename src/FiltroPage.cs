@@ -39,7 +39,7 @@ namespace VelriTor
             imgBotaoLeilaoVeiculos.GestureRecognizers.Add(new TapGestureRecognizer() {
                 Command = new Command(() =>
                 {
-                    Navigation.PushAsync(new LeiloesPage(0), true);
+                    Navigation.PushAsync(new LeiloesPage((int)Filtros.Veiculos), true);
                 })
             });
 
@@ -53,7 +53,7 @@ namespace VelriTor
             imgBotaoLeilaoImoveis.GestureRecognizers.Add(new TapGestureRecognizer() {
                 Command = new Command(() =>
                 {
-                    Navigation.PushAsync(new LeiloesPage(1), true);
+                    Navigation.PushAsync(new LeiloesPage((int)Filtros.Imoveis), true);
                 })
             });
 
@@ -67,7 +67,7 @@ namespace VelriTor
             imgBotaoLeilaoMateriais.GestureRecognizers.Add(new TapGestureRecognizer() {
                 Command = new Command(() =>
                 {
-                    Navigation.PushAsync(new LeiloesPage(2), true);
+                    Navigation.PushAsync(new LeiloesPage((int)Filtros.Materiais), true);
                 })
             });
 
@@ -81,7 +81,7 @@ namespace VelriTor
             imgBotaoLeilaoEncerrados.GestureRecognizers.Add(new TapGestureRecognizer() {
                 Command = new Command(() =>
                 {
-                    Navigation.PushAsync(new LeiloesPage(3), true);
+                    Navigation.PushAsync(new LeiloesPage((int)Filtros.Encerrados), true);
                 })
             });
 

@@ -150,8 +150,7 @@ namespace VelriTor
 					if (response.IsSuccessStatusCode)
 					{
 						var contentJson = await response.Content.ReadAsStringAsync();
-						String jsonConvertido = contentJson;
-						var contentJsonConvertido = JsonConvert.DeserializeObject<Lance>(jsonConvertido);
+						var contentJsonConvertido = JsonConvert.DeserializeObject<Lance>(contentJson);
 						// verifica se retornou um objeto
 						if (contentJsonConvertido != null)
 						{

@@ -27,7 +27,7 @@ namespace VelriTor.Util
             if (cents <= 0)
                 return Decimal.Zero;
 
-            return ((Decimal)cents / (Decimal)100);
+            return (Decimal)cents / 100;
         }
     }
 }
